@@ -273,7 +273,7 @@ public class GameTests
             seen.Add(Now);
         }
         Assert.Equal(new[] { State.Early, State.Succ, State.Late }, seen.Distinct());
-        Assert.True(stage.CurrTiming > stage.CurrRhythm * 2);
+        Assert.InRange(stage.CurrTiming - stage.CurrRhythm * 2, 0f, 0.03f);
         Assert.Equal(score + 1, Stage.PrevTotalScore);
     }
 
