@@ -1,3 +1,4 @@
+// Does Unity's part for the game: the title and game scenes and their data assets, built in code.
 using UnityEngine;
 using System.Linq;
 using UnityEngine.UI;
