@@ -103,6 +103,14 @@ public class GameTests
         Assert.Same(stage1, Stage.Singleton);
         Assert.Equal(2, stage1.CurrentRepeat);
         Assert.Single(Regex.Matches(m_Out.ToString(), "sound GardenBgm"));
+
+        for (int i = 0; i < 12; ++i) {
+            Player.Load(1);
+            Item.AutoHP = true;
+            Item.name = "Glass" + i;
+            Player.Frame();
+            Assert.InRange(Item.HP, 1, Stage.Singleton.MaxHits);
+        }
     }
 
     [Fact]
@@ -164,7 +172,7 @@ public class GameTests
 
     [Theory]
     [InlineData("charge", "Early", "Early", "Early")]
-    [InlineData("early", "Late", "Late", "Early")]
+    [InlineData("early", "Early", "Early", "Early")]
     [InlineData("none", "Late", "Late", "Late")]
     public void MissIsAFailure(string tapWhen, string sound, string panelIcon, string tipIcon)
     {
@@ -296,6 +304,7 @@ public class GameTests
         Scenes.Stages[0].FakeChance = fakeChance;
         Scenes.Stages[0].CancelChance = cancelChance;
         Program.Run("start");
+        Game.MyCat.transform.localPosition = new Vector3(100, 0);
         RunUntil(() => Now == State.Ready);
         var cat = Game.MyCat.GetComponent<Animator>();
         RunUntil(() => cat.GetInteger("State") == (int) Cat.CatState.Walk);
@@ -303,5 +312,10 @@ public class GameTests
         Assert.Equal(hp, Item.HP);
         Assert.False(Game.MyCat.Tip.gameObject.activeSelf);
         Assert.Equal(2, Item.transform.GetSiblingIndex());
+
+        Game.MyCat.HitChance = 0;
+        Program.Run("wait 0.1");
+        Assert.Equal((int) Cat.CatState.Walk, cat.GetInteger("State"));
+        Assert.False(Game.MyCat.Tip.gameObject.activeSelf);
     }
 }

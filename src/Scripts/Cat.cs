@@ -222,6 +222,7 @@ class Cat : MonoBehaviour {
             
             if(fakeChange) {
                 m_IsStartHit = false;
+                m_IsWantHit = false;
                 m_State = CatState.Walk;
                 VelocityX = -1;
                 

@@ -28,7 +28,7 @@ class Glass : MonoBehaviour {
     void Start()
     {
         if(AutoHP)
-            HP = GetComponent<Image>().name.GetHashCode() % Stage.Singleton.MaxHits;
+            HP = Mathf.Abs(GetComponent<Image>().name.GetHashCode() % Stage.Singleton.MaxHits) + 1;
         else
             HP = ItemData.HP;
             

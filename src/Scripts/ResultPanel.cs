@@ -55,7 +55,7 @@ public class ResultPanel : MonoBehaviour {
                 break;
             case Stage.StageState.Ready:
             case Stage.StageState.Early:
-                if(Stage.Singleton.Success == Stage.StageState.Ready) {
+                if(Stage.Singleton.CurrTiming < 0) {
                     Scene.Singleton.PlaySound("Early");
                     IconEarly.gameObject.SetActive(true);
                 }
