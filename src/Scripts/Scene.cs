@@ -44,10 +44,10 @@ class Scene : MonoBehaviour {
         if(Stage.Singleton && Stage.Singleton.CurrentRepeat < Stage.Singleton.RepeatTimes)
             m_Stage = Stage.Singleton;
         else {
-            var diff = Stage.ThisRoundPlays / 50f;
+            var diff = Stage.ThisRoundPlays / (float) Stage.FullDifficultStages;
             var stage = AllStages.OrderBy(t => Mathf.Abs(t.Difficulty - diff));
-            var lucky = Stage.TotalPlays == 0 ? 0 : (float)Stage.TotalSucc/(float) Stage.TotalPlays;
-            lucky = Mathf.Lerp(0, lucky, Stage.TotalSucc / 50f);
+            var lucky = Stage.TotalPlays == 0 ? 0 : (float) Stage.TotalSucc / Stage.TotalPlays;
+            lucky = Mathf.Lerp(0, lucky, Stage.TotalSucc / (float) Stage.FullDifficultStages);
             var max = (int) Mathf.Clamp(AllStages.Length * lucky, 0, AllStages.Length);
             m_Stage = stage.ElementAt(Random.Range(0, max));
             m_Stage = Instantiate<Stage>(m_Stage);
