@@ -52,8 +52,8 @@ class Glass : MonoBehaviour {
         HP--;
 
         if(HP == 0) {
-            ((RectTransform) transform).localPosition = HitPos;
-            ((RectTransform) transform).rotation = Quaternion.Euler(HitRotEular);
+            transform.localPosition = HitPos;
+            transform.rotation = Quaternion.Euler(HitRotEular);
             
             Scene.Singleton.StartCatch();
             Scene.Singleton.PlaySound("Crash");
