@@ -36,7 +36,7 @@ class Cat : MonoBehaviour {
     Animator m_CurrAcc;
     CatState m_State;
     int m_MecState;
-    int VelocityX;
+    int m_VelocityX;
     float m_StartX;
     RectTransform m_RT;
     bool m_IsStartHit;
@@ -49,7 +49,7 @@ class Cat : MonoBehaviour {
         m_Mec = GetComponent<Animator>();
         m_State = CatState.Walk;
         updateMec();
-        VelocityX = 1;
+        m_VelocityX = 1;
         m_StartX = m_RT.localPosition.x;
         m_IsStartHit = false;
         
@@ -70,7 +70,7 @@ class Cat : MonoBehaviour {
     
     void Update() {
         if(m_State == CatState.Walk) {
-            m_RT.localPosition += Vector3.right * VelocityX * WalkSpeed * Time.deltaTime;
+            m_RT.localPosition += Vector3.right * m_VelocityX * WalkSpeed * Time.deltaTime;
         }
     }
     
@@ -141,10 +141,10 @@ class Cat : MonoBehaviour {
                     if(m_RT.localPosition.x > m_StartX + WalkBorder) {
                         if(m_RT.localPosition.x < WalkMaxX - WalkBorder)
                         {
-                            VelocityX = (Stage.Dice(1) > 0.5f ? 1 : -1);
+                            m_VelocityX = (Stage.Dice(1) > 0.5f ? 1 : -1);
 
                             // flip
-                            transform.localScale = new Vector3(VelocityX, 1, 1);
+                            transform.localScale = new Vector3(m_VelocityX, 1, 1);
                         }
                     }
                 }
@@ -173,13 +173,13 @@ class Cat : MonoBehaviour {
         }
         else if(m_RT.localPosition.x > WalkMaxX) {
             m_RT.localPosition = new Vector3(WalkMaxX, m_RT.localPosition.y, 0);
-            VelocityX = -1;
+            m_VelocityX = -1;
             
             transform.localScale = new Vector3(-1, 1, 1);
         }
         else if(m_RT.localPosition.x < m_StartX) {
             m_RT.localPosition = new Vector3(m_StartX, m_RT.localPosition.y);
-            VelocityX = 1;
+            m_VelocityX = 1;
             
             transform.localScale = new Vector3(1, 1, 1);
         }
@@ -191,7 +191,7 @@ class Cat : MonoBehaviour {
                 
                 m_TotalTime = 0;
                 m_CurrTime = 0;
-                VelocityX = 0;
+                m_VelocityX = 0;
                 m_State = CatState.Charge;
                 
                 Scene.Singleton.PlaySound("Charge");
@@ -224,7 +224,7 @@ class Cat : MonoBehaviour {
                 m_IsStartHit = false;
                 m_IsWantHit = false;
                 m_State = CatState.Walk;
-                VelocityX = -1;
+                m_VelocityX = -1;
                 
                 transform.localScale = new Vector3(-1, 1, 1);
 
