@@ -242,7 +242,6 @@ class Cat : MonoBehaviour {
                 if(isFakeHitting) m_State = CatState.FakeHit;
                 else {
                     m_State = CatState.Hit;
-                    // trick to excute original indentity order in item to exe to its own type handy
                     MyItem.SendMessage("StartHit");
                     Scene.Singleton.Effect.transform.position = ClawHitPos.position;
                 }
