@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Runtime.CompilerServices;
 
 [CreateAssetMenu(fileName = "Stage_", menuName = "Talnetia/Stage", order = 0)]
 class Stage : ScriptableObject {
